@@ -20,12 +20,10 @@ namespace DCOMDefaultProtocolWorkaround
 
             if (di.Exists)
             {
-                FileInfo[] files = di.GetFiles();
+                FileInfo[] files = di.GetFiles("*", System.IO.SearchOption.AllDirectories);
 
                 foreach (FileInfo f in files)
                 {
-                    // Only files directly in the folder are cleared; subfolders keep their
-                    // read-only flags.
                     f.IsReadOnly = false;
                 }
             }
@@ -37,7 +35,7 @@ namespace DCOMDefaultProtocolWorkaround
             var di2 = new DirectoryInfo(@"D:\NSInstall");
             if (di2.Exists)
             {
-                FileInfo[] files = di2.GetFiles();
+                FileInfo[] files = di2.GetFiles("*", System.IO.SearchOption.AllDirectories);
 
                 foreach (FileInfo f in files)
                 {
@@ -70,9 +68,6 @@ namespace DCOMDefaultProtocolWorkaround
 
                 process.StartInfo.UseShellExecute = true;
                 process.Start();
-                // WaitForInputIdle throws if the started process has no message loop or has
-                // already exited.
-                process.WaitForInputIdle();
                 process.WaitForExit();
             }
             else
