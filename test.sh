@@ -9,13 +9,15 @@ pass=0 fail=0
 check() { if eval "$2"; then pass=$((pass + 1)); else fail=$((fail + 1)); echo "FAILED: $1"; fi; }
 run() { mono "$exe" "$@" 2> err; rc=$?; tr -d '\r' < 'c:\CustomActionsLog.txt' > log; }
 
-# Staged files, one read-only in a subfolder, replace an older read-only install.
+# Staged files, one read-only in a subfolder, replace an older install whose files are read-only,
+# one of them in a subfolder.
 cd "$(mktemp -d)"
-mkdir -p 'D:\NSInstallTemp/sub' 'D:\NSInstall'
+mkdir -p 'D:\NSInstallTemp/sub' 'D:\NSInstall/old'
 echo new > 'D:\NSInstallTemp/NSInstaller.vbs'
 echo staged > 'D:\NSInstallTemp/sub/x.txt'
 echo old > 'D:\NSInstall/NSInstaller.vbs'
-chmod a-w 'D:\NSInstallTemp/sub/x.txt' 'D:\NSInstall/NSInstaller.vbs'
+echo old > 'D:\NSInstall/old/y.txt'
+chmod a-w 'D:\NSInstallTemp/sub/x.txt' 'D:\NSInstall/NSInstaller.vbs' 'D:\NSInstall/old/y.txt'
 run "a b" c
 check "log has the Starting line, the exe's path and each argument on its own line" \
     '[ "$(sed "1s/.* Starting/Starting/" log)" = "$(printf "Starting %s\nArguments:\na b\nc" "$exe")" ]'
